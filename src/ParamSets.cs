@@ -183,9 +183,7 @@ namespace DRVClean
             CoreLib.LogCOM(" ", "RESULTX");
 
             string pramString = "";
-            // FriendlyName usually already ends in ".exe", so the usage line may show the
-            // extension twice.
-            pramString = AppDomain.CurrentDomain.FriendlyName + ".exe ";
+            pramString = AppDomain.CurrentDomain.FriendlyName + " ";
 
             //walk the processing collectoins to build the pram line
             foreach (ParamBuilder.ParamStruct PP in ParamVars.paramBuilder.LiveData)
