@@ -32,3 +32,4 @@ using System.Runtime.InteropServices;
 //
 [assembly: AssemblyVersion("3.2.0.0")]
 [assembly: AssemblyFileVersion("3.2.0.0")]
+[assembly: InternalsVisibleTo("DRVClean.Tests")]
