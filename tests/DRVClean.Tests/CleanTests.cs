@@ -84,20 +84,31 @@ namespace DRVClean.Tests
             }
         }
 
-        [Fact]
-        public void MissingCleanmgrIsRestoredFromWinSxS()
+        /// <summary>
+        /// 2016 copies from WinSxS; 2012 R2 first extracts the embedded files beside the exe.
+        /// </summary>
+        [Theory]
+        [InlineData("Microsoft Windows Server 2016 Standard", true)]
+        [InlineData("Microsoft Windows Server 2012 R2 Standard", false)]
+        public void MissingCleanmgrIsRestored(string osCaption, bool fromWinSxS)
         {
             using (StandIn machine = new StandIn())
             {
-                machine.Add(CleanMGRVars.path2016mui);
-                machine.Add(CleanMGRVars.path2016exe);
+                string mui = fromWinSxS ? CleanMGRVars.path2016mui : machine.At(@"Assets\os2012R2\cleanmgr.exe.mui");
+                string exe = fromWinSxS ? CleanMGRVars.path2016exe : machine.At(@"Assets\os2012R2\cleanmgr.exe");
+                if (fromWinSxS)
+                {
+                    machine.Add(mui);
+                    machine.Add(exe);
+                }
                 machine.Add(@"C:\Windows\System32/");
                 machine.Add(@"C:\Windows\System32\en-US/");
 
-                machine.Run("-drive C", "Microsoft Windows Server 2016 Standard");
+                machine.Run("-drive C", osCaption);
 
-                Assert.True(File.Exists(Path.Combine(machine.At(@"C:\Windows\System32\en-US"), Path.GetFileName(CleanMGRVars.path2016mui))));
-                Assert.True(File.Exists(Path.Combine(machine.At(@"C:\Windows\System32"), Path.GetFileName(CleanMGRVars.path2016exe))));
+                Assert.True(File.Exists(machine.At(mui)) && File.Exists(machine.At(exe)));
+                Assert.True(File.Exists(Path.Combine(machine.At(@"C:\Windows\System32\en-US"), Path.GetFileName(mui))));
+                Assert.True(File.Exists(Path.Combine(machine.At(@"C:\Windows\System32"), Path.GetFileName(exe))));
                 Assert.DoesNotContain("[ERROR]", machine.Log);
             }
         }
