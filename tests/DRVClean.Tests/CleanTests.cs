@@ -94,8 +94,8 @@ namespace DRVClean.Tests
         {
             using (StandIn machine = new StandIn())
             {
-                string mui = fromWinSxS ? CleanMGRVars.path2016mui : machine.At(@"Assets\os2012R2\cleanmgr.exe.mui");
-                string exe = fromWinSxS ? CleanMGRVars.path2016exe : machine.At(@"Assets\os2012R2\cleanmgr.exe");
+                string mui = fromWinSxS ? CleanMGRVars.path2016mui : @"Assets\os2012R2\cleanmgr.exe.mui";
+                string exe = fromWinSxS ? CleanMGRVars.path2016exe : @"Assets\os2012R2\cleanmgr.exe";
                 if (fromWinSxS)
                 {
                     machine.Add(mui);
