@@ -21,12 +21,9 @@ namespace DRVClean
         public static string path2008x1mui = "C:\\Windows\\winsxs" +
             "\\amd64_microsoft-windows-cleanmgr.resources_31bf3856ad364e35_6.0.6001.18000_en-us_b9f50b71510436f2" +
             "\\cleanmgr.exe.mui";
-        /// <summary>
-        /// Although the name says exe, this path ends in cleanmgr.exe.mui.
-        /// </summary>
         public static string path2008x2exe = "C:\\Windows\\winsxs" +
             "\\amd64_microsoft-windows-cleanmgr_31bf3856ad364e35_6.0.6001.18000_none_c962d1e515e94269" +
-            "\\cleanmgr.exe.mui";
+            "\\cleanmgr.exe";
         public static string path2008x3mui = "C:\\Windows\\winsxs" +
             "\\x86_microsoft-windows-cleanmgr.resources_31bf3856ad364e35_6.0.6001.18000_en-us_5dd66fed98a6c5bc" +
             "\\cleanmgr.exe.mui";
@@ -191,10 +188,11 @@ namespace DRVClean
             {
                 CoreLib.LogCOM("2008 non-R2 detected. extracting from WinSxS...", "WinSxS");
                 // The .mui files go to en-US, so the restored tool gets English resources only.
-                CleanMGRFileChecker(CleanMGRVars.path2008x1mui, @"C:\Windows\System32\en-US");
-                CleanMGRFileChecker(CleanMGRVars.path2008x2exe, @"C:\Windows\System32");
+                // The x86 files are copied first, so on 64-bit systems the amd64 files replace them.
                 CleanMGRFileChecker(CleanMGRVars.path2008x3mui, @"C:\Windows\System32\en-US");
                 CleanMGRFileChecker(CleanMGRVars.path2008x4exe, @"C:\Windows\System32");
+                CleanMGRFileChecker(CleanMGRVars.path2008x1mui, @"C:\Windows\System32\en-US");
+                CleanMGRFileChecker(CleanMGRVars.path2008x2exe, @"C:\Windows\System32");
             }
 
             //2008    r2 has those files in winsxs to a compat level

@@ -84,31 +84,46 @@ namespace DRVClean.Tests
             }
         }
 
+        public static TheoryData<string, string[]> Restores = new TheoryData<string, string[]>
+        {
+            { "Microsoft Windows Server 2016 Standard", new[] { CleanMGRVars.path2016mui, CleanMGRVars.path2016exe } },
+            {
+                "Microsoft Windows Server 2008 Standard", new[]
+                {
+                    CleanMGRVars.path2008x1mui, CleanMGRVars.path2008x3mui, CleanMGRVars.path2008x4exe,
+                    @"C:\Windows\winsxs\amd64_microsoft-windows-cleanmgr_31bf3856ad364e35_6.0.6001.18000_none_c962d1e515e94269\cleanmgr.exe"
+                }
+            },
+            { "Microsoft Windows Server 2012 R2 Standard", new[] { @"Assets\os2012R2\cleanmgr.exe.mui", @"Assets\os2012R2\cleanmgr.exe" } }
+        };
+
         /// <summary>
-        /// 2016 copies from WinSxS; 2012 R2 first extracts the embedded files beside the exe.
+        /// 2016 and 2008 copy each file from WinSxS; 2012 R2 first extracts the embedded files beside the exe.
         /// </summary>
         [Theory]
-        [InlineData("Microsoft Windows Server 2016 Standard", true)]
-        [InlineData("Microsoft Windows Server 2012 R2 Standard", false)]
-        public void MissingCleanmgrIsRestored(string osCaption, bool fromWinSxS)
+        [MemberData(nameof(Restores))]
+        public void MissingCleanmgrIsRestored(string osCaption, string[] files)
         {
             using (StandIn machine = new StandIn())
             {
-                string mui = fromWinSxS ? CleanMGRVars.path2016mui : @"Assets\os2012R2\cleanmgr.exe.mui";
-                string exe = fromWinSxS ? CleanMGRVars.path2016exe : @"Assets\os2012R2\cleanmgr.exe";
-                if (fromWinSxS)
+                if (!osCaption.Contains("2012 R2"))
                 {
-                    machine.Add(mui);
-                    machine.Add(exe);
+                    foreach (string file in files)
+                    {
+                        machine.Add(file);
+                    }
                 }
                 machine.Add(@"C:\Windows\System32/");
                 machine.Add(@"C:\Windows\System32\en-US/");
 
                 machine.Run("-drive C", osCaption);
 
-                Assert.True(File.Exists(machine.At(mui)) && File.Exists(machine.At(exe)));
-                Assert.True(File.Exists(Path.Combine(machine.At(@"C:\Windows\System32\en-US"), Path.GetFileName(mui))));
-                Assert.True(File.Exists(Path.Combine(machine.At(@"C:\Windows\System32"), Path.GetFileName(exe))));
+                foreach (string file in files)
+                {
+                    string destFolder = file.EndsWith(".mui") ? @"C:\Windows\System32\en-US" : @"C:\Windows\System32";
+                    Assert.True(File.Exists(machine.At(file)), file);
+                    Assert.True(File.Exists(Path.Combine(machine.At(destFolder), Path.GetFileName(file))), file);
+                }
                 Assert.DoesNotContain("[ERROR]", machine.Log);
             }
         }
