@@ -232,24 +232,30 @@ namespace DRVClean
                         Assembly _assembly = Assembly.GetExecutingAssembly();
                         // The resource name must match the embedded path exactly. If it does not,
                         // GetManifestResourceStream returns null and the Seek throws into the
-                        // catch.
+                        // catch before any file is created.
                         Stream imst = _assembly.GetManifestResourceStream("DRVClean.Assets.os2012R2.cleanmgr.exe.mui");
-                        FileStream fstrm = System.IO.File.Create(CleanMGRVars.path2012R2mui);
                         imst.Seek(0, SeekOrigin.Begin);
-                        imst.CopyTo(fstrm);
-                        // The stream is closed before the copy into System32, which reads this
-                        // file.
-                        fstrm.Close();
+                        using (imst)
+                        using (FileStream fstrm = System.IO.File.Create(CleanMGRVars.path2012R2mui))
+                        {
+                            imst.CopyTo(fstrm);
+                            // The stream is closed before the copy into System32, which reads this
+                            // file.
+                            fstrm.Close();
+                        }
                     }
 
                     if (!File.Exists(CleanMGRVars.path2012R2exe))
                     {
                         Assembly _assembly = Assembly.GetExecutingAssembly();
                         Stream ext = _assembly.GetManifestResourceStream("DRVClean.Assets.os2012R2.cleanmgr.exe");
-                        FileStream fstrm = System.IO.File.Create(CleanMGRVars.path2012R2exe);
                         ext.Seek(0, SeekOrigin.Begin);
-                        ext.CopyTo(fstrm);
-                        fstrm.Close();
+                        using (ext)
+                        using (FileStream fstrm = System.IO.File.Create(CleanMGRVars.path2012R2exe))
+                        {
+                            ext.CopyTo(fstrm);
+                            fstrm.Close();
+                        }
                     }
 
                     // This runs only after both files are extracted. Any extraction error goes
