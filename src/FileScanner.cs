@@ -42,10 +42,10 @@ namespace DRVClean
                     // SKIP PATHS TOO LONG FOR THE FILE API
                     if (file.Length < 248)
                     {
-                        // An item qualifies when either its creation or its last write time is at
+                        // An item qualifies when both its creation and its last write time are at
                         // least numDays ago. With 7 days, a file created ten days ago but written
-                        // today is deleted.
-                        if (info.CreationTime <= DateTime.Now.AddDays(-numDays) | info.LastWriteTime <= DateTime.Now.AddDays(-numDays))
+                        // today is kept.
+                        if (info.CreationTime <= DateTime.Now.AddDays(-numDays) & info.LastWriteTime <= DateTime.Now.AddDays(-numDays))
                         {
                             // Size is bytes divided by 1024 twice and rounded to two places:
                             // 5,242,880 bytes is logged as 5.
@@ -95,9 +95,9 @@ namespace DRVClean
                     // SKIP PATHS TOO LONG FOR THE FILE API
                     if (folder.Length < 248)
                     {
-                        // A folder is judged by its own timestamps only, and the recursive delete
-                        // removes its contents whatever their age.
-                        if (info.CreationTime <= DateTime.Now.AddDays(-numDays) | info.LastWriteTime <= DateTime.Now.AddDays(-numDays))
+                        // A folder is judged by its own timestamps only, both of which must be old
+                        // enough, and the recursive delete removes its contents whatever their age.
+                        if (info.CreationTime <= DateTime.Now.AddDays(-numDays) & info.LastWriteTime <= DateTime.Now.AddDays(-numDays))
                         {
                             CoreLib.LogCOM(String.Format("{0} {1}", info.CreationTime, info.FullName), "FOLDER");
 
