@@ -95,10 +95,9 @@ namespace DRVClean
                 {
                     if (ReferenceArgs.Arguments.ContainsKey(PP.pramName))
                     {
-                        // Trim never returns null, so this branch does not trigger. A flag given
-                        // with no value makes the [0] index throw, and the empty catch below then
-                        // skips the remaining parameters and CheckMode.
-                        if (ReferenceArgs.Arguments[PP.pramName][0].Trim() == null)
+                        // A flag given with no value has no first token, and gets the "FAILED"
+                        // sentinel as if it were absent.
+                        if (ReferenceArgs.Arguments[PP.pramName].FirstOrDefault()?.Trim() == null)
                         {
                             PP.returnedData = "FAILED";
                         }

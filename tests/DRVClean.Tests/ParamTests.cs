@@ -21,7 +21,8 @@ namespace DRVClean.Tests
         [Theory]
         [InlineData(new[] { "DRVClean.exe" }, "FAILED")]
         [InlineData(new[] { "DRVClean.exe", "-drive", "D:", "E:" }, "D:")]
-        public void DriveFlagKeepsItsFirstTokenOrFailedWhenAbsent(string[] args, string target)
+        [InlineData(new[] { "DRVClean.exe", "-drive" }, "FAILED")]
+        public void DriveFlagKeepsItsFirstTokenOrFailedWhenAbsentOrEmpty(string[] args, string target)
         {
             ParamProcessor.ParamSetOpt(args);
             ParamProcessor.ParamSetVars();
