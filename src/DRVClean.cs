@@ -212,7 +212,9 @@ namespace DRVClean
                 List<DRVStorageSpaceObj> results_START = new List<DRVStorageSpaceObj>();
                 List<DRVStorageSpaceObj> results_END = new List<DRVStorageSpaceObj>();
 
-                foreach (ManagementObject queryObj in searcher.Get())
+                using (searcher)
+                using (ManagementObjectCollection disks = searcher.Get())
+                foreach (ManagementObject queryObj in disks)
                 {
                     // The drive-related statics are overwritten for every disk, so
                     // IsDriveValidated only reads the current disk's values.
@@ -244,6 +246,7 @@ namespace DRVClean
                         // Free space is measured for every drive before any cleanup runs, so each
                         // baseline is taken before cleanmgr touches any volume.
                         DRVStorageSpaceObj Results_START_Base = GetFreeSpace_START(DRVars.drvLetter);
+                        Results_START_Base.drvDescription = DRVars.drvDescription;
                         results_START.Add(Results_START_Base);
                     }
                 }
@@ -255,8 +258,7 @@ namespace DRVClean
                         CoreLib.LogCOM("-----------------------------------", "DRIVE");
                         CoreLib.LogCOM("Detected Drive: " + wmiStart_instance.drvLetter, "DRIVE");
                         CoreLib.LogCOM("-----------------------------------", "DRIVE");
-                        // drvDescription still holds the last disk enumerated, not this one.
-                        CoreLib.LogCOM("Description: " + DRVars.drvDescription, "DRIVE");
+                        CoreLib.LogCOM("Description: " + wmiStart_instance.drvDescription, "DRIVE");
 
                         DRVars.drvLetter = wmiStart_instance.drvLetter;
 
@@ -283,7 +285,7 @@ namespace DRVClean
                 CoreLib.LogCOM($"An error occurred while querying WMI data: {e.Message}", "ERROR");
             }
 
-            return null;
+            return new List<DRVStorageSpaceObj>();
         }
 
         /// <summary>
@@ -385,7 +387,9 @@ namespace DRVClean
             string freespace = "fail";
 
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_LogicalDisk");
-            foreach (ManagementObject queryObj in searcher.Get())
+            using (searcher)
+            using (ManagementObjectCollection disks = searcher.Get())
+            foreach (ManagementObject queryObj in disks)
             {
                 if (drvLetter == queryObj["Name"].ToString())
                 {

@@ -21,5 +21,6 @@ namespace DRVClean
         public float drvFreeSpace_ENDmb { get; set; }
         public float drvFreeSpace_ENDgb { get; set; }
         public string drvLetter { get; set; }
+        public string drvDescription { get; set; }
     }
 }

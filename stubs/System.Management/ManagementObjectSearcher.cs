@@ -8,13 +8,13 @@ using System.Linq;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         public ManagementObjectSearcher(string scope, string queryString)
         {
         }
 
-        public List<ManagementObject> Get()
+        public ManagementObjectCollection Get()
         {
             string workDir = Directory.GetCurrentDirectory();
             DriveInfo host = DriveInfo.GetDrives()
@@ -23,7 +23,7 @@ namespace System.Management
                 .Last();
             string[] names = Directory.GetFileSystemEntries(workDir).Select(Path.GetFileName).ToArray();
 
-            List<ManagementObject> disks = new List<ManagementObject>();
+            ManagementObjectCollection disks = new ManagementObjectCollection();
             for (char letter = 'A'; letter <= 'Z'; letter++)
             {
                 if (names.Any(n => n.StartsWith(letter + ":")))
@@ -37,6 +37,17 @@ namespace System.Management
                 }
             }
             return disks;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
+    {
+        public void Dispose()
+        {
         }
     }
 
