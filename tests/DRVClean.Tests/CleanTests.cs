@@ -91,6 +91,7 @@ namespace DRVClean.Tests
                 "Microsoft Windows Server 2008 Standard", new[]
                 {
                     CleanMGRVars.path2008x1mui, CleanMGRVars.path2008x3mui, CleanMGRVars.path2008x4exe,
+                    // written out, so that a wrong path2008x2exe fails
                     @"C:\Windows\winsxs\amd64_microsoft-windows-cleanmgr_31bf3856ad364e35_6.0.6001.18000_none_c962d1e515e94269\cleanmgr.exe"
                 }
             },
