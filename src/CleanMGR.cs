@@ -6,10 +6,6 @@ namespace DRVClean
 {
     class CleanMGRVars
     {
-        public CleanMGRVars()
-        {
-        }
-
         public static bool isCleanMGRinstalled = false;
         /// <summary>
         /// Existence is checked on this forward-slash path, and execution uses the backslash form
@@ -49,9 +45,9 @@ namespace DRVClean
         /// The 2012 R2 files are written next to this executable under Assets\os2012R2, because
         /// there is no WinSxS copy to copy from.
         /// </summary>
-        public static string path2012R2Dir = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Assets\\os2012R2");
-        public static string path2012R2mui = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Assets\\os2012R2\\cleanmgr.exe.mui");
-        public static string path2012R2exe = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Assets\\os2012R2\\cleanmgr.exe");
+        public static string path2012R2Dir = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Assets\\os2012R2");
+        public static string path2012R2mui = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Assets\\os2012R2\\cleanmgr.exe.mui");
+        public static string path2012R2exe = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Assets\\os2012R2\\cleanmgr.exe");
 
         public static string path2016mui = "C:\\Windows\\WinSxS" +
             "\\amd64_microsoft-windows-cleanmgr.resources_31bf3856ad364e35_10.0.14393.0_en-us_8b4adb68af596a23" +
@@ -236,12 +232,11 @@ namespace DRVClean
                         Stream imst = _assembly.GetManifestResourceStream("DRVClean.Assets.os2012R2.cleanmgr.exe.mui");
                         imst.Seek(0, SeekOrigin.Begin);
                         using (imst)
-                        using (FileStream fstrm = System.IO.File.Create(CleanMGRVars.path2012R2mui))
+                        using (FileStream fstrm = File.Create(CleanMGRVars.path2012R2mui))
                         {
+                            // The using closes the file before the copy into System32, which
+                            // reads it.
                             imst.CopyTo(fstrm);
-                            // The stream is closed before the copy into System32, which reads this
-                            // file.
-                            fstrm.Close();
                         }
                     }
 
@@ -251,10 +246,9 @@ namespace DRVClean
                         Stream ext = _assembly.GetManifestResourceStream("DRVClean.Assets.os2012R2.cleanmgr.exe");
                         ext.Seek(0, SeekOrigin.Begin);
                         using (ext)
-                        using (FileStream fstrm = System.IO.File.Create(CleanMGRVars.path2012R2exe))
+                        using (FileStream fstrm = File.Create(CleanMGRVars.path2012R2exe))
                         {
                             ext.CopyTo(fstrm);
-                            fstrm.Close();
                         }
                     }
 
@@ -306,9 +300,7 @@ namespace DRVClean
             catch (Exception e)
             {
                 CoreLib.LogCOM(string.Format("error while copying: {0}", e), "ERROR");
-                return;
             }
-            return;
         }
 
         /// <summary>
@@ -326,24 +318,24 @@ namespace DRVClean
                 "/va " +
                 "/f " +
                 "/reg:32";
-            CoreLib.CmdREADX(removeKeyCOM ?? "");
+            CoreLib.CmdREADX(removeKeyCOM);
             removeKeyCOM = "REG DELETE " +
                 "\"HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\VolumeCaches\\Compress Old Files\" " +
                 "/va " +
                 "/f " +
                 "/reg:64";
-            CoreLib.CmdREADX(removeKeyCOM ?? "");
+            CoreLib.CmdREADX(removeKeyCOM);
 
             removeKeyCOM = "REG DELETE " +
                 "\"HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\VolumeCaches\\Compress Old Files\" " +
                 "/f " +
                 "/reg:32";
-            CoreLib.CmdREADX(removeKeyCOM ?? "");
+            CoreLib.CmdREADX(removeKeyCOM);
             removeKeyCOM = "REG DELETE " +
                 "\"HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\VolumeCaches\\Compress Old Files\" " +
                 "/f " +
                 "/reg:64";
-            CoreLib.CmdREADX(removeKeyCOM ?? "");
+            CoreLib.CmdREADX(removeKeyCOM);
         }
 
         /// <summary>
@@ -358,13 +350,13 @@ namespace DRVClean
                 "/t REG_DWORD /v StateFlags0001 /d 2 " +
                 "/f " +
                 "/reg:32";
-            CoreLib.CmdREADX(setKeyCOM ?? "");
+            CoreLib.CmdREADX(setKeyCOM);
             setKeyCOM = "REG ADD " +
                 "\"HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\VolumeCaches\\" + regKey + "\" " +
                 "/t REG_DWORD /v StateFlags0001 /d 2 " +
                 "/f " +
                 "/reg:64";
-            CoreLib.CmdREADX(setKeyCOM ?? "");
+            CoreLib.CmdREADX(setKeyCOM);
         }
     }
 }
