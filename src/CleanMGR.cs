@@ -225,30 +225,28 @@ namespace DRVClean
                     // runs reuse the existing copy.
                     if (!File.Exists(CleanMGRVars.path2012R2mui))
                     {
-                        Assembly _assembly = Assembly.GetExecutingAssembly();
                         // The resource name must match the embedded path exactly. If it does not,
                         // GetManifestResourceStream returns null and the Seek throws into the
                         // catch before any file is created.
-                        Stream imst = _assembly.GetManifestResourceStream("DRVClean.Assets.os2012R2.cleanmgr.exe.mui");
-                        imst.Seek(0, SeekOrigin.Begin);
-                        using (imst)
+                        Stream muiResource = Assembly.GetExecutingAssembly().GetManifestResourceStream("DRVClean.Assets.os2012R2.cleanmgr.exe.mui");
+                        muiResource.Seek(0, SeekOrigin.Begin);
+                        using (muiResource)
                         using (FileStream fstrm = File.Create(CleanMGRVars.path2012R2mui))
                         {
                             // The using closes the file before the copy into System32, which
                             // reads it.
-                            imst.CopyTo(fstrm);
+                            muiResource.CopyTo(fstrm);
                         }
                     }
 
                     if (!File.Exists(CleanMGRVars.path2012R2exe))
                     {
-                        Assembly _assembly = Assembly.GetExecutingAssembly();
-                        Stream ext = _assembly.GetManifestResourceStream("DRVClean.Assets.os2012R2.cleanmgr.exe");
-                        ext.Seek(0, SeekOrigin.Begin);
-                        using (ext)
+                        Stream exeResource = Assembly.GetExecutingAssembly().GetManifestResourceStream("DRVClean.Assets.os2012R2.cleanmgr.exe");
+                        exeResource.Seek(0, SeekOrigin.Begin);
+                        using (exeResource)
                         using (FileStream fstrm = File.Create(CleanMGRVars.path2012R2exe))
                         {
-                            ext.CopyTo(fstrm);
+                            exeResource.CopyTo(fstrm);
                         }
                     }
 
