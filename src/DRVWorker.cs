@@ -89,7 +89,7 @@ namespace DRVClean
             CoreLib.LogCOM("method: " + System.Reflection.MethodBase.GetCurrentMethod().Name, "PROG");
 
             // GET USER FOLDERS
-            var usersDirectories = System.IO.Directory.GetDirectories(userRoot);
+            var usersDirectories = Directory.GetDirectories(userRoot);
 
             foreach (string userDir in usersDirectories)
             {

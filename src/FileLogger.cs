@@ -22,15 +22,8 @@ namespace DRVClean
 
             if (!File.Exists(FileVars.appCSV))
             {
-
                 CoreLib.LogCOM("building CSV cols...", "INFO");
-
-                string content3 = "Type,Created,Size(MB),Path";
-                LogCSVData(content3);
-            }
-            else
-            {
-                return;
+                LogCSVData("Type,Created,Size(MB),Path");
             }
         }
 

@@ -181,8 +181,7 @@ namespace DRVClean
             CoreLib.LogCOM("no parameters available for the script. Please use:", "RESULTX");
             CoreLib.LogCOM(" ", "RESULTX");
 
-            string pramString = "";
-            pramString = AppDomain.CurrentDomain.FriendlyName + " ";
+            string pramString = AppDomain.CurrentDomain.FriendlyName + " ";
 
             //walk the processing collectoins to build the pram line
             foreach (ParamBuilder.ParamStruct PP in ParamVars.paramBuilder.LiveData)
