@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Management;
 using System.Reflection;
-using System.Security.Principal;
 
 namespace DRVClean
 {
