@@ -97,7 +97,7 @@ namespace DRVClean
                     {
                         // A flag given with no value has no first token, and gets the "FAILED"
                         // sentinel as if it were absent.
-                        if (ReferenceArgs.Arguments[PP.pramName].FirstOrDefault()?.Trim() == null)
+                        if (ReferenceArgs.Arguments[PP.pramName].FirstOrDefault() == null)
                         {
                             PP.returnedData = "FAILED";
                         }
