@@ -15,12 +15,12 @@ namespace DRVClean
         public static string fileName;
 
         /// <summary>
-        /// path to main exe file
+        /// path of the last file purged
         /// </summary>
         public static string filePath;
 
         /// <summary>
-        /// folder path of main exe
+        /// path of the last folder purged
         /// </summary>
         public static string folderPath;
 
