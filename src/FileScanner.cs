@@ -48,14 +48,14 @@ namespace DRVClean
                         {
                             // Size is bytes divided by 1024 twice and rounded to two places:
                             // 5,242,880 bytes is logged as 5.
-                            CoreLib.LogCOM(String.Format("{0} {1}MB {2}", info.CreationTime, (float)Math.Round(((info.Length / 1024f) / 1024f), 2), info.FullName), "FILE");
+                            CoreLib.LogCOM(String.Format("{0} {1}MB {2}", info.CreationTime, (float)Math.Round(info.Length / 1024f / 1024f, 2), info.FullName), "FILE");
 
                             // UPDATE FILE PATH
                             DRVars.filePath = info.FullName;
 
                             // Written before the delete, so the row is recorded even when the
                             // delete fails.
-                            FileLogger.LogCSVData(String.Format("FILE,{0},{1},{2},", info.CreationTime, (float)Math.Round(((info.Length / 1024f) / 1024f), 2), info.FullName));
+                            FileLogger.LogCSVData(String.Format("FILE,{0},{1},{2},", info.CreationTime, (float)Math.Round(info.Length / 1024f / 1024f, 2), info.FullName));
 
                             try
                             {
@@ -218,7 +218,7 @@ namespace DRVClean
                 }
                 if (next != null && next.Length != 0)
                 {
-                    foreach (var file in next) yield return file;
+                    foreach (var folder in next) yield return folder;
                 }
                 try
                 {
